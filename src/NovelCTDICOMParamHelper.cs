@@ -1,14 +1,3 @@
-using DicomFileAPI.DicomHelper.Define;
-using DicomFileAPI.DicomHelper.Helper;
-using NovelBusMessageDefine.CT.ReconDCM;
-using NovelDBDefine.DTO;
-using NovelLogManagement.Log;
-using NovelMedicalPlatformConfig;
-using NovelSaveDcmFactory.DicomHelper;
-using NovelSaveDcmFileAPI.DicomHelper.Helper;
-using NovelSaveFile.NovelPETCTDICOMHelperDefine;
-using NovelSPECTAcqDefine;
-
 namespace NovelSPECTAcqDefine
 {
     /// <summary>

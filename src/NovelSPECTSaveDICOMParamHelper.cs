@@ -6,7 +6,6 @@ using NovelSaveDcmFactory.NM;
 using System.IO;
 using NovelSaveDcmFileAPI;
 using System.Reflection;
-using NovelDBDefine.ScanDB;
 using PinYinParse.Plan;
 using DicomFileAPI;
 using NMScanDataTypeDef;
