@@ -114,9 +114,8 @@ namespace NovelSPECTAcqDefine
                 INovelSaveDcmFileFactory factory = new NovelSaveDcmNMFactory();
                 INovelSaveDcmFile SaveDcmFile = null;
                 // The type is matched exactly with GetType, so a subclass of one of these
-                // parameter types finds no match. Calibration parameters also find no match here,
-                // so SaveDcmFile stays null for them and the else branch below logs that the
-                // interface could not be created.
+                // parameter types finds no match, SaveDcmFile stays null and the else branch below
+                // logs that the interface could not be created.
                 if(typeof(NovelWholeBodyScanParam) == DICOMParamType.GetType())
                 {
                     SaveDcmFile = factory.CreateNovelSaveDcmFile(DicomFileAPI.NOVEL_IMAGE_TYPE.NOVEL_WHOLE_BODY);
@@ -141,10 +140,14 @@ namespace NovelSPECTAcqDefine
                 {
                     SaveDcmFile = factory.CreateNovelSaveDcmFile(DicomFileAPI.NOVEL_IMAGE_TYPE.NOVEL_GATED_TOMO);
                 }
+                else if (typeof(NovelMPHCalibrationScanParam) == DICOMParamType.GetType())
+                {
+                    //校准采集为静态采集
+                    SaveDcmFile = factory.CreateNovelSaveDcmFile(DicomFileAPI.NOVEL_IMAGE_TYPE.NOVEL_STATIC);
+                }
                 NovelLog.WriteLog(Log4NetLevel.Success, "NovelMedicalStation", "NovelSPECTAcqDefine",
                     "Create save dcm file interface, type is: {0}.", typeof(T).Name);
-                // A null interface skips all saving, and the method returns the initial value of
-                // bSuccess, which is true.
+                // A null interface skips all saving, and the method returns false.
                 if (null != SaveDcmFile)
                 {
                     //设置DB访问方式
@@ -523,6 +526,7 @@ namespace NovelSPECTAcqDefine
                 {
                     NovelLog.WriteLog(Log4NetLevel.Error, "NovelMedicalStation", "NovelSPECTAcqDefine",
                         "Save dicom file failed, type is: {0}, error: can not create the interface to save file.", typeof(T).Name);
+                    bSuccess = false;
                 }
                 // strErrorInfo is passed by ref to every step, so this reports whatever message
                 // the last interface call left. That can include a message from a step that still
@@ -530,7 +534,7 @@ namespace NovelSPECTAcqDefine
                 if (!string.IsNullOrEmpty(strErrorInfo))
                 {
                     NovelLog.WriteLog(Log4NetLevel.Error, "NovelMedicalStation", "NovelSPECTAcqDefine",
-                        "Save DICOM param failed, AcqType: {0}, InterfaceResMsg: {2}", typeof(T), strErrorInfo);
+                        "Save DICOM param failed, AcqType: {0}, InterfaceResMsg: {1}", typeof(T), strErrorInfo);
                 }
             }
             catch (Exception ex)
@@ -727,7 +731,7 @@ namespace NovelSPECTAcqDefine
                 if (!bSuccess)
                 {
                     NovelLog.WriteLog(Log4NetLevel.Error, "NovelMedicalStation", "NovelSPECTAcqDefine",
-                        "Save DICOM param failed, AcqType: {0}, InterfaceResMsg: {2}", typeof(T), strErrorInfo);
+                        "Save DICOM param failed, AcqType: {0}, InterfaceResMsg: {1}", typeof(T), strErrorInfo);
                 }
             }
             catch (Exception ex)
@@ -1998,7 +2002,7 @@ namespace NovelSPECTAcqDefine
                             if (0 == novelDICOMInfo.CurrentScanParam.StropCriteria.GateScanParam.NFrameType)
                             {
                                 //按周期数
-                                acqGatedInfo.listTimeSlotTime.Add(((int)novelDICOMInfo.iAvgBpm * 60 * 1000 / novelDICOMInfo.CurrentScanParam.StropCriteria.GateScanParam.NImagesPerCycle).ToString());
+                                acqGatedInfo.listTimeSlotTime.Add((60 * 1000 / (int)novelDICOMInfo.iAvgBpm / novelDICOMInfo.CurrentScanParam.StropCriteria.GateScanParam.NImagesPerCycle).ToString());
                             }
                             else if (1 == novelDICOMInfo.CurrentScanParam.StropCriteria.GateScanParam.NFrameType)
                             {
@@ -2039,9 +2043,7 @@ namespace NovelSPECTAcqDefine
                 curvetemp.AxisLabels = new string[] { "Dao", "Count" };					//坐标轴标签，一维只有一个轴 二维定义两个
                 curvetemp.DataValueRepresentation = 4;                      //数据值属性，4无符号长整型 数据值的最小值和最大值来自总共数据值的最小和最大值
                 ulong maxCoordinateY = 0;
-                // The minimum starts at 0 and an unsigned value cannot go below it, so the stored
-                // Y minimum is always 0.
-                ulong minCoordinateY = 0;
+                ulong minCoordinateY = (0 < iEnergyCurveData.Count) ? iEnergyCurveData[0] : 0;
                 List<ulong> encodeData = new List<ulong>();
                 for (int i = 0; i < iEnergyCurveData.Count; i++)
                 {
