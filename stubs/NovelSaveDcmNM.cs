@@ -154,7 +154,10 @@ namespace NovelSaveDcmFactory.NM
                 {
                     string fileName = Path.Combine(strOutputFolder, string.Format("{0}_{1:D4}.dcm", setName, i + 1));
                     bSuccess = Save(fileName, new List<byte[]> { frames[i] }, i + 1, ref strError);
-                    written.Add(fileName);
+                    if (bSuccess)
+                    {
+                        written.Add(fileName);
+                    }
                 }
                 listFiles = written;
                 strSetName = setName;
