@@ -14,7 +14,7 @@ namespace NovelSPECTAcqDefine
         /// collimator, X1, X2, X3, TX, Y1, Y2, Y3, TY, Z1, Z2, Z3, TZ"; lines starting with # are
         /// comments.
         /// </summary>
-        public static readonly string CalibrationFile = Path.Combine(AppContext.BaseDirectory, "Novel_REG_Calibration.csv");
+        private static readonly string CalibrationFile = Path.Combine(AppContext.BaseDirectory, "Novel_REG_Calibration.csv");
 
         /// <summary>
         /// 配准矩阵参数：旋转(X1..Z3)与平移(TX, TY, TZ)
