@@ -104,7 +104,7 @@ namespace NovelSPECTAcqDefine
                             {
                                 double dCenterHeight = NovelMedicalPlatformConfig.Instance().GetConfigValueDouble(@"SystemConfig\ScanConfig\CenterHeight");
                                 //NM扫描里面已经写死采用中心高度计算，因此-下保存的高度
-                                novelDICOMInfo.CurrentScanParam.ScanLocationParam.NTableHeight = (long)(dCenterHeight - novelDICOMInfo.FramePosList[0].StAcqPos.FTableHeight) * 10;
+                                novelDICOMInfo.CurrentScanParam.ScanLocationParam.NTableHeight = (long)((dCenterHeight - novelDICOMInfo.FramePosList[0].StAcqPos.FTableHeight) * 10);
                             }
                         }
                     }
@@ -481,7 +481,7 @@ namespace NovelSPECTAcqDefine
                             "Save image data to dicom file failed, the image data is not exist, type is: {0}, error: the source image file is not exist. path is {1}", typeof(T).Name, novelDICOMInfo.strAcqImagePath);
 
                         //既然原始文件不存在，则直接返回，终止dicom文件的保存
-                        return true;  
+                        return false;  
                     }
 
                     //保存入库并生成DICOM文件
@@ -541,6 +541,7 @@ namespace NovelSPECTAcqDefine
             {
                 NovelLog.WriteLog(Log4NetLevel.Error, "NovelMedicalStation", "NovelSPECTAcqDefine",
                     "Save DICOM param failed, AcqType: {0}, error: {1}, InterfaceResMsg: {2}", typeof(T), ex.Message, strErrorInfo);
+                bSuccess = false;
             }
             return bSuccess;
         }
@@ -604,7 +605,7 @@ namespace NovelSPECTAcqDefine
                             if (0 <= novelDICOMInfo.FramePosList[0].StAcqPos.FTableHeight)
                             {
                                 double dCenterHeight = NovelMedicalPlatformConfig.Instance().GetConfigValueDouble(@"SystemConfig\ScanConfig\CenterHeight");
-                                novelDICOMInfo.CurrentScanParam.ScanLocationParam.NTableHeight = (long)(dCenterHeight - novelDICOMInfo.FramePosList[0].StAcqPos.FTableHeight) * 10;
+                                novelDICOMInfo.CurrentScanParam.ScanLocationParam.NTableHeight = (long)((dCenterHeight - novelDICOMInfo.FramePosList[0].StAcqPos.FTableHeight) * 10);
                             }
                         }
                     }
@@ -738,6 +739,7 @@ namespace NovelSPECTAcqDefine
             {
                 NovelLog.WriteLog(Log4NetLevel.Error, "NovelMedicalStation", "NovelSPECTAcqDefine",
                     "Save DICOM param failed, AcqType: {0}, error: {1}, InterfaceResMsg: {2}", typeof(T), ex.Message, strErrorInfo);
+                bSuccess = false;
             }
             return bSuccess;
         }
@@ -2060,11 +2062,10 @@ namespace NovelSPECTAcqDefine
                     encodeData.Add((ulong)i);
                     encodeData.Add(iEnergyCurveData[i]);
                 }
-                // These coordinate values are cast to 16 bits without a check, so a count above
-                // 65535 wraps. For example, 70000 becomes 4464. NumberOfPoints is cast the same
-                // way.
-                curvetemp.MinimumCoordinateValue = new UInt16[] { 0, (UInt16)minCoordinateY };  //X和Y的最小值Xmin和Ymin		                                  
-                curvetemp.MaximumCoordinateValue = new UInt16[] { (UInt16)iEnergyCurveData.Count, (UInt16)maxCoordinateY };               //X和Y的最大值 Xmax和Ymax
+                // The Y coordinate values are held in 16 bits, so a count above 65535 is stored as
+                // 65535. NumberOfPoints and the X maximum are cast to 16 bits without a check.
+                curvetemp.MinimumCoordinateValue = new UInt16[] { 0, (UInt16)Math.Min(minCoordinateY, UInt16.MaxValue) };  //X和Y的最小值Xmin和Ymin		                                  
+                curvetemp.MaximumCoordinateValue = new UInt16[] { (UInt16)iEnergyCurveData.Count, (UInt16)Math.Min(maxCoordinateY, UInt16.MaxValue) };               //X和Y的最大值 Xmax和Ymax
                 // The X range is given as 0 to the point count, which is one past the last index
                 // used in the data.
                 curvetemp.CurveRange = new string[] { ("0," + iEnergyCurveData.Count.ToString()) }; //以回车符分隔选择示例数据曲线的范围

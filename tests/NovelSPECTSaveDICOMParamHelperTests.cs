@@ -183,11 +183,11 @@ namespace NovelSPECTAcqDefine.Tests
         }
 
         [Fact]
-        public void EmptyImageFolderGivesTrueAndNoFile()
+        public void EmptyImageFolderGivesFalseAndNoFile()
         {
             NovelDICOMInfo info = Info(0);
             (bool result, List<string> files) = Save(() => Helper.SetSaveDICOMParam(new NovelStaticScanParam(), info));
-            Assert.True(result);
+            Assert.False(result);
             Assert.Empty(files);
         }
 
@@ -204,6 +204,13 @@ namespace NovelSPECTAcqDefine.Tests
                 Assert.False(Helper.SetSaveMultiDICOMParam(new NovelTomoScanParam(), Info()));
                 Environment.SetEnvironmentVariable("NOVEL_PLATFORM_CONFIG", WriteConfig("folder-as-database.xml", OutputFolder, Root));
                 Assert.False(Helper.SetSaveDICOMParam(new NovelStaticScanParam(), Info()));
+                Environment.SetEnvironmentVariable("NOVEL_PLATFORM_CONFIG", ConfigFile);
+                NovelStaticScanParam noDrugs = new NovelStaticScanParam();
+                noDrugs.genenralScanParam.medicinalParamList = null;
+                Assert.False(Helper.SetSaveDICOMParam(noDrugs, Info()));
+                NovelTomoScanParam tomoNoDrugs = new NovelTomoScanParam();
+                tomoNoDrugs.genenralScanParam.medicinalParamList = null;
+                Assert.False(Helper.SetSaveMultiDICOMParam(tomoNoDrugs, Info(1)));
             }
             finally
             {
@@ -290,7 +297,7 @@ namespace NovelSPECTAcqDefine.Tests
         {
             NovelDICOMInfo info = Info(1);
             Helper.SetSaveDICOMParam(new NovelStaticScanParam(), info);
-            Assert.Equal(140, info.CurrentScanParam.ScanLocationParam.NTableHeight);
+            Assert.Equal(145, info.CurrentScanParam.ScanLocationParam.NTableHeight);
 
             info = Info(1);
             info.FramePosList[0].StAcqPos.FTableHeight = -1;
