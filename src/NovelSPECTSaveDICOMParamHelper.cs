@@ -34,11 +34,11 @@ namespace NovelSPECTAcqDefine
         /// <summary>
         /// 临时配准参数
         /// </summary>
-        private List<float> temp = new List<float>();
+        private List<float> registrationMatrixValues = new List<float>();
 
         /// <summary>
         /// The constructor is protected so that callers use the shared Instance. Fields such as
-        /// temp are therefore shared by every caller of that instance.
+        /// registrationMatrixValues are therefore shared by every caller of that instance.
         /// </summary>
         protected NovelSPECTSaveDICOMParamHelper()
         {
@@ -746,10 +746,10 @@ namespace NovelSPECTAcqDefine
         /// <summary>
         /// 保存管理员参数信息
         /// </summary>
-        /// <param name="_acqParamInfo"></param>
+        /// <param name="_adminRecordInfo"></param>
         /// <param name="novelDICOMInfo"></param>
         /// <param name="genenralScanParam"></param>
-        private void ConfigAdminRecordInfo(ref NovelSaveDcmFileAPI.AdminRecordInfo _acqParamInfo, NovelDICOMInfo novelDICOMInfo, NovelGeneralScanParam genenralScanParam)
+        private void ConfigAdminRecordInfo(ref NovelSaveDcmFileAPI.AdminRecordInfo _adminRecordInfo, NovelDICOMInfo novelDICOMInfo, NovelGeneralScanParam genenralScanParam)
         {
             //转换数据格式
             List<RadiopharmaceuticalInfo> tempRadiopharmaceuticalInfoList = new List<RadiopharmaceuticalInfo>();
@@ -777,8 +777,8 @@ namespace NovelSPECTAcqDefine
                 tempInterventionDrugInfo.InterventionDrugDose = interventionDrugParam.fInterventionDrugDose.ToString();
                 tempInterventionDrugInfoList.Add(tempInterventionDrugInfo);
             }
-            _acqParamInfo.interventionDrugInfo = tempInterventionDrugInfoList.ToArray();
-            _acqParamInfo.radiopharmaceuticalInfo = tempRadiopharmaceuticalInfoList.ToArray();
+            _adminRecordInfo.interventionDrugInfo = tempInterventionDrugInfoList.ToArray();
+            _adminRecordInfo.radiopharmaceuticalInfo = tempRadiopharmaceuticalInfoList.ToArray();
 
             // The energy range is chosen only from the collimator name. A name starting with "H"
             // gives the HE value, and a null, empty or other name gives the LE value.
@@ -787,7 +787,7 @@ namespace NovelSPECTAcqDefine
             {
                 sCollimator = "HE_Calibration";
             }
-            _acqParamInfo.EnergyRange = sCollimator;
+            _adminRecordInfo.EnergyRange = sCollimator;
         }
         /// <summary>
         /// 配置探测器扫描系列信息
@@ -1948,9 +1948,9 @@ namespace NovelSPECTAcqDefine
                         string[] strFrameTemp = novelDICOMInfo.FrameInfoList[novelDICOMInfo.FrameInfoList.Count - 1].Split('-');
                         if (4 <= strFrameTemp.Length)
                         {
-                            UInt16 nFrameType = 0;
-                            UInt16.TryParse(strFrameTemp[0], out nFrameType);
-                            _acqParamInfo.NumberOfTimeSlot = nFrameType;
+                            UInt16 nNumberOfTimeSlot = 0;
+                            UInt16.TryParse(strFrameTemp[0], out nNumberOfTimeSlot);
+                            _acqParamInfo.NumberOfTimeSlot = nNumberOfTimeSlot;
                         }
                     }
                     else
@@ -2225,32 +2225,32 @@ namespace NovelSPECTAcqDefine
                 Novel_REG_CalibrationHelper.REGMatrixParam matrixTemp = novelREGCalibrationHelper.Get_REGMatrixParam(nEnergyRange, detector, Collimator);
                 if (null != matrixTemp)
                 {
-                    // The temp field is cleared and reused on every call, so this method is not
-                    // reentrant on the shared Instance.
-                    temp.Clear();
-                    temp.Add(matrixTemp.X1);
-                    temp.Add(matrixTemp.X2);
-                    temp.Add(matrixTemp.X3);
-                    temp.Add(matrixTemp.TX);
-                    temp.Add(matrixTemp.Y1);
-                    temp.Add(matrixTemp.Y2);
-                    temp.Add(matrixTemp.Y3);
-                    temp.Add(matrixTemp.TY);
-                    temp.Add(matrixTemp.Z1);
-                    temp.Add(matrixTemp.Z2);
-                    temp.Add(matrixTemp.Z3);
-                    temp.Add(matrixTemp.TZ);
+                    // The registrationMatrixValues field is cleared and reused on every call, so this
+                    // method is not reentrant on the shared Instance.
+                    registrationMatrixValues.Clear();
+                    registrationMatrixValues.Add(matrixTemp.X1);
+                    registrationMatrixValues.Add(matrixTemp.X2);
+                    registrationMatrixValues.Add(matrixTemp.X3);
+                    registrationMatrixValues.Add(matrixTemp.TX);
+                    registrationMatrixValues.Add(matrixTemp.Y1);
+                    registrationMatrixValues.Add(matrixTemp.Y2);
+                    registrationMatrixValues.Add(matrixTemp.Y3);
+                    registrationMatrixValues.Add(matrixTemp.TY);
+                    registrationMatrixValues.Add(matrixTemp.Z1);
+                    registrationMatrixValues.Add(matrixTemp.Z2);
+                    registrationMatrixValues.Add(matrixTemp.Z3);
+                    registrationMatrixValues.Add(matrixTemp.TZ);
                     // The twelve values fill the top three rows of a 4x4 row-major transform in
                     // the order rotation then translation. The fixed last row 0,0,0,1 makes a
                     // 16-element homogeneous matrix.
-                    temp.Add(0);
-                    temp.Add(0);
-                    temp.Add(0);
-                    temp.Add(1);
-                    strMatrixNM2CT = new string[temp.Count];
+                    registrationMatrixValues.Add(0);
+                    registrationMatrixValues.Add(0);
+                    registrationMatrixValues.Add(0);
+                    registrationMatrixValues.Add(1);
+                    strMatrixNM2CT = new string[registrationMatrixValues.Count];
                     for (int i = 0; i < strMatrixNM2CT.Length; i++)
                     {
-                        strMatrixNM2CT[i] = temp[i].ToString();
+                        strMatrixNM2CT[i] = registrationMatrixValues[i].ToString();
                     }
                 }
             }
