@@ -459,7 +459,6 @@ namespace NovelSPECTAcqDefine
                         "Save admin record info successed.");
 
                     //保存图像数据
-                    List<string> acqImageFileLists = new List<string>();
                     // Image data is handed over only when the folder exists and holds at least one
                     // file. The header steps above have already run against the save interface by
                     // this point.
@@ -485,7 +484,6 @@ namespace NovelSPECTAcqDefine
                     }
 
                     //保存入库并生成DICOM文件
-                    List<string> dicomFileLists = new List<string>();
                     //获取输出目录
                     string outPutPath = NovelMedicalPlatformConfig.Instance().GetConfigValue(@"SystemConfig\DICOMOutPutPath");
                     // An empty output path skips the file write and the method reports failure,
@@ -847,12 +845,10 @@ namespace NovelSPECTAcqDefine
             //配置曲线数据
             ConfigCurveInfo(ref _acqParamInfo, novelDICOMInfo);
             //配置探测器和能量窗信息
-            _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             DicomFileAPI.NovelAcqDetEnergyImageParams novelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             ConfigNovelAcqDetEnergyImageParam(ref novelAcqDetEnergyImageParams, staticParam.locationScanParam, staticParam.detectorImageParam);
             _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = novelAcqDetEnergyImageParams;
             //配置停止条件参数设置
-            _acqParamInfo.NovelAcqInfo.NovelAcqStop_StaticParams = new DicomFileAPI.NovelAcqStop_StaticParams();
             DicomFileAPI.NovelAcqStop_StaticParams novelAcqStop_StaticParams = new DicomFileAPI.NovelAcqStop_StaticParams();
             ConfigStopParams_Static(ref novelAcqStop_StaticParams, staticParam.staticStopCriteria);
             _acqParamInfo.NovelAcqInfo.NovelAcqStop_StaticParams = novelAcqStop_StaticParams;
@@ -961,7 +957,6 @@ namespace NovelSPECTAcqDefine
             //配置曲线数据
             ConfigCurveInfo(ref _acqParamInfo, novelDICOMInfo);
             //配置探测器和能量窗信息
-            _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             DicomFileAPI.NovelAcqDetEnergyImageParams novelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             ConfigNovelAcqDetEnergyImageParam(ref novelAcqDetEnergyImageParams, dynamicParam.locationScanParam, dynamicParam.detectorImageParam);
             _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = novelAcqDetEnergyImageParams;
@@ -1053,16 +1048,11 @@ namespace NovelSPECTAcqDefine
             //创建和初始化数据容器
             _acqParamInfo.NovelAcqInfo = new DicomFileAPI.NovelAcqModuleInfo();
             _acqParamInfo.NovelAcqInfo.listNMAcqAngleItemSQ = new List<DicomFileAPI.NMAcqAngleInfoItem>();
-            // The module info is created twice here, and the second creation discards the first
-            // object and its angle list.
-            _acqParamInfo.NovelAcqInfo = new DicomFileAPI.NovelAcqModuleInfo();
-            _acqParamInfo.NovelAcqInfo.listNMAcqAngleItemSQ = new List<DicomFileAPI.NMAcqAngleInfoItem>();
             _acqParamInfo.NovelAcqInfo.listRoiItemSQ = new List<DicomFileAPI.RoiInfoItem>();
             _acqParamInfo.NovelAcqInfo.listCurveItemSQ = new List<DicomFileAPI.CurveInfoItem>();
             //配置曲线数据
             ConfigCurveInfo(ref _acqParamInfo, novelDICOMInfo);
             //配置探测器和能量窗信息
-            _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             DicomFileAPI.NovelAcqDetEnergyImageParams novelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             ConfigNovelAcqDetEnergyImageParam(ref novelAcqDetEnergyImageParams, MPHCalibrationParam.locationScanParam, MPHCalibrationParam.detectorImageParam);
             _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = novelAcqDetEnergyImageParams;
@@ -1159,17 +1149,10 @@ namespace NovelSPECTAcqDefine
             //配置曲线数据
             ConfigCurveInfo(ref _acqParamInfo, novelDICOMInfo);
             //配置探测器和能量窗信息
-            _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             DicomFileAPI.NovelAcqDetEnergyImageParams novelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             ConfigNovelAcqDetEnergyImageParam(ref novelAcqDetEnergyImageParams, gatedParam.locationScanParam, gatedParam.detectorImageParam);
             _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = novelAcqDetEnergyImageParams;
 
-            // The list was created a few lines above, so this check never runs its body on this
-            // path.
-            if(null == _acqParamInfo.NovelAcqInfo.listNMAcqAngleItemSQ)
-            {
-                _acqParamInfo.NovelAcqInfo.listNMAcqAngleItemSQ = new List<DicomFileAPI.NMAcqAngleInfoItem>();
-            }
             //配置采集角度信息
             foreach (var item in novelDICOMInfo.FramePosList)
             {
@@ -1264,7 +1247,6 @@ namespace NovelSPECTAcqDefine
             //配置曲线数据
             ConfigCurveInfo(ref _acqParamInfo, novelDICOMInfo);
             //配置探测器和能量窗信息
-            _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             DicomFileAPI.NovelAcqDetEnergyImageParams novelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             ConfigNovelAcqDetEnergyImageParam(ref novelAcqDetEnergyImageParams, tomoParam.locationScanParam, tomoParam.detectorImageParam);
             _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = novelAcqDetEnergyImageParams;
@@ -1380,7 +1362,6 @@ namespace NovelSPECTAcqDefine
             _acqParamInfo.NovelAcqInfo.listRoiItemSQ = new List<DicomFileAPI.RoiInfoItem>();
             _acqParamInfo.NovelAcqInfo.listCurveItemSQ = new List<DicomFileAPI.CurveInfoItem>();
             //配置探测器和能量窗信息
-            _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             DicomFileAPI.NovelAcqDetEnergyImageParams novelAcqDetEnergyImageParams = new DicomFileAPI.NovelAcqDetEnergyImageParams();
             ConfigNovelAcqDetEnergyImageParam(ref novelAcqDetEnergyImageParams, wholeBodyParam.locationScanParam, wholeBodyParam.detectorImageParam);
             _acqParamInfo.NovelAcqInfo.NovelAcqDetEnergyImageParams = novelAcqDetEnergyImageParams;
@@ -1613,8 +1594,7 @@ namespace NovelSPECTAcqDefine
         private UInt32 GetSeriesNumber()
         {
             //临时测试为1
-            UInt32 nSeriesNumber = 1;
-            return nSeriesNumber;
+            return 1;
         }
         /// <summary>
         /// 返回检查号
@@ -1623,8 +1603,7 @@ namespace NovelSPECTAcqDefine
         private UInt32 GetStudyNumber()
         {
             //临时测试为1
-            UInt32 nStudyNumber = 1;
-            return nStudyNumber;
+            return 1;
         }
         /// <summary>
         /// 配置检查信息
@@ -1877,7 +1856,7 @@ namespace NovelSPECTAcqDefine
             //探测器模式类型采集示意图，头或胸部-LARGE ,小器官-SMALL， 其他-REGULAR
             acqSetparams.GantryDetectorMode = ((UInt16)novelLoactionParam.eDetectorMode).ToString();
             //是否采用身体轮廓
-            acqSetparams.ContourTracing = ((UInt16)(novelLoactionParam.bBodyContour ? 1 : 0)).ToString();
+            acqSetparams.ContourTracing = (novelLoactionParam.bBodyContour ? 1 : 0).ToString();
             //探测器0-> det1、1->det2
             foreach (NovelDetectorImaging.NovelSingleDetectorInfo emNovelSingleDetectorInfo in novelDetectorImagin.vecSingleDetectorInfo)
             {
@@ -1908,12 +1887,12 @@ namespace NovelSPECTAcqDefine
         /// <param name="novelParam"></param>
         private void ConfigStopParams_Static(ref DicomFileAPI.NovelAcqStop_StaticParams acqStopparams, NovelStaticScanStopCriteria novelParam)
         {
-            acqStopparams.StopOnTime = ((UInt16)(novelParam.bStopOnTime ? 1 : 0)).ToString();
+            acqStopparams.StopOnTime = (novelParam.bStopOnTime ? 1 : 0).ToString();
             // nTotalTime is read as milliseconds. The "G" format gives day, hours, minutes,
             // seconds and seven fraction digits, for example 90000 ms gives "0:00:01:30.0000000".
             TimeSpan timeSpan = TimeSpan.FromMilliseconds(novelParam.nTotalTime);
             acqStopparams.ScanTime = timeSpan.ToString("G");
-            acqStopparams.StopOnCounts = ((UInt16)(novelParam.bStopByCounts ? 1 : 0)).ToString();
+            acqStopparams.StopOnCounts = (novelParam.bStopByCounts ? 1 : 0).ToString();
             acqStopparams.StopCounts = novelParam.nTotalKCounts.ToString();
             acqStopparams.ReachOnType = ((UInt16)novelParam.eReachOnDetector).ToString();
             acqStopparams.EnergySet = novelParam.strReachOnEnergySet;
