@@ -1849,36 +1849,36 @@ namespace NovelSPECTAcqDefine
         /// 配置探测器和能量窗信息
         /// </summary>
         /// <param name="acqSetparams"></param>
-        /// <param name="novelLoactionParam"></param>
-        /// <param name="novelDetectorImagin"></param>
-        private void ConfigNovelAcqDetEnergyImageParam(ref DicomFileAPI.NovelAcqDetEnergyImageParams acqSetparams, NovelScanLocationParam novelLoactionParam, NovelDetectorImaging novelDetectorImagin)
+        /// <param name="novelLocationParam"></param>
+        /// <param name="novelDetectorImaging"></param>
+        private void ConfigNovelAcqDetEnergyImageParam(ref DicomFileAPI.NovelAcqDetEnergyImageParams acqSetparams, NovelScanLocationParam novelLocationParam, NovelDetectorImaging novelDetectorImaging)
         {
             //探测器模式类型采集示意图，头或胸部-LARGE ,小器官-SMALL， 其他-REGULAR
-            acqSetparams.GantryDetectorMode = ((UInt16)novelLoactionParam.eDetectorMode).ToString();
+            acqSetparams.GantryDetectorMode = ((UInt16)novelLocationParam.eDetectorMode).ToString();
             //是否采用身体轮廓
-            acqSetparams.ContourTracing = (novelLoactionParam.bBodyContour ? 1 : 0).ToString();
+            acqSetparams.ContourTracing = (novelLocationParam.bBodyContour ? 1 : 0).ToString();
             //探测器0-> det1、1->det2
-            foreach (NovelDetectorImaging.NovelSingleDetectorInfo emNovelSingleDetectorInfo in novelDetectorImagin.vecSingleDetectorInfo)
+            foreach (NovelDetectorImaging.NovelSingleDetectorInfo novelSingleDetectorInfo in novelDetectorImaging.vecSingleDetectorInfo)
             {
-                if (null != emNovelSingleDetectorInfo 
-                    && NovelDetectorImaging.NovelDetectorIndex.EnumNovelDetectorIndexEUAL == emNovelSingleDetectorInfo.eDetectorIndex)
+                if (null != novelSingleDetectorInfo 
+                    && NovelDetectorImaging.NovelDetectorIndex.EnumNovelDetectorIndexEUAL == novelSingleDetectorInfo.eDetectorIndex)
                 {
-                    acqSetparams.FirstViewName = emNovelSingleDetectorInfo.strDetViewID;
+                    acqSetparams.FirstViewName = novelSingleDetectorInfo.strDetViewID;
                 }
-                if (null != emNovelSingleDetectorInfo
-                    && NovelDetectorImaging.NovelDetectorIndex.EnumNovelDetectorIndexEUBL == emNovelSingleDetectorInfo.eDetectorIndex)
+                if (null != novelSingleDetectorInfo
+                    && NovelDetectorImaging.NovelDetectorIndex.EnumNovelDetectorIndexEUBL == novelSingleDetectorInfo.eDetectorIndex)
                 {
-                    acqSetparams.SecondViewName = emNovelSingleDetectorInfo.strDetViewID;
+                    acqSetparams.SecondViewName = novelSingleDetectorInfo.strDetViewID;
                 }
             }
             //多能量窗类型 UNIFORM/MULTI SESSION等
-            acqSetparams.EnergySession = novelDetectorImagin.strEnergySession;
+            acqSetparams.EnergySession = novelDetectorImaging.strEnergySession;
             //原始元数旋转
-            acqSetparams.Ratation = novelDetectorImagin.dRotate.ToString();
+            acqSetparams.Ratation = novelDetectorImaging.dRotate.ToString();
             //左右调节 float
-            acqSetparams.PanX = novelDetectorImagin.dPanX.ToString();
+            acqSetparams.PanX = novelDetectorImaging.dPanX.ToString();
             //上下调节 float
-            acqSetparams.PanY = novelDetectorImagin.dPanY.ToString();
+            acqSetparams.PanY = novelDetectorImaging.dPanY.ToString();
         }
         /// <summary>
         /// 配置停止条件-静态
@@ -1943,20 +1943,20 @@ namespace NovelSPECTAcqDefine
             //保存门控数据
             if (null != novelDICOMInfo.HeartbeatInfoList && 0 < novelDICOMInfo.HeartbeatInfoList.Count)
             {
-                foreach (string szHeatbeatInfo in novelDICOMInfo.HeartbeatInfoList)
+                foreach (string szHeartbeatInfo in novelDICOMInfo.HeartbeatInfoList)
                 {
                     // Each entry must be "received_total" with exactly two parts. For example,
                     // "95_100" stores 95 acquired and 5 rejected. Malformed entries are skipped,
                     // and a part that does not parse counts as 0.
-                    string[] szHeatbeatInfoSplit = szHeatbeatInfo.Split('_');
-                    if ((null != szHeatbeatInfoSplit) && (2 == szHeatbeatInfoSplit.Length))
+                    string[] szHeartbeatInfoSplit = szHeartbeatInfo.Split('_');
+                    if ((null != szHeartbeatInfoSplit) && (2 == szHeartbeatInfoSplit.Length))
                     {
                         NovelSaveDcmFileAPI.AcqGatedInfo acqGatedInfo = new NovelSaveDcmFileAPI.AcqGatedInfo();
-                        acqGatedInfo.IntervalsAcquired = szHeatbeatInfoSplit[0];
+                        acqGatedInfo.IntervalsAcquired = szHeartbeatInfoSplit[0];
                         int nReceivedValue = 0;
-                        Int32.TryParse(szHeatbeatInfoSplit[0], out nReceivedValue);
+                        Int32.TryParse(szHeartbeatInfoSplit[0], out nReceivedValue);
                         int nTotalValue = 0;
-                        Int32.TryParse(szHeatbeatInfoSplit[1], out nTotalValue);
+                        Int32.TryParse(szHeartbeatInfoSplit[1], out nTotalValue);
                         acqGatedInfo.IntervalsRejected = (nTotalValue - nReceivedValue).ToString();
                         //获取心率数据
                         if (0 < novelDICOMInfo.iAvgBpm && null != novelDICOMInfo.CurrentScanParam.StropCriteria.GateScanParam)
@@ -2155,8 +2155,8 @@ namespace NovelSPECTAcqDefine
             Int32 nTableTraverse = 0;
             if(null != param)
             {
-                Type locationScanParamTypeTemp = param.GetType();
-                FieldInfo scanLocationFieldInfo = locationScanParamTypeTemp.GetField("locationScanParam");
+                Type paramType = param.GetType();
+                FieldInfo scanLocationFieldInfo = paramType.GetField("locationScanParam");
                 object locationScanParamData = (null != scanLocationFieldInfo) ? scanLocationFieldInfo.GetValue(param) : null;
                 FieldInfo tableTraverseFieldInfo = locationScanParamData?.GetType()?.GetField("nTableTraverse");
                 // This reads the public fields locationScanParam and then nTableTraverse by name,
